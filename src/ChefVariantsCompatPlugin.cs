@@ -98,7 +98,7 @@ namespace ChefVariantsCompat
         {
             // Returns the first loaded assembly that defines the name; null when none does,
             // including when Survariants has not loaded yet.
-            foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type type = assembly.GetType(fullName, throwOnError: false);
                 if (type != null)
@@ -189,14 +189,14 @@ namespace ChefVariantsCompat
         {
             Type type = target.GetType();
 
-            System.Reflection.PropertyInfo property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+            PropertyInfo property = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
             if (property != null && property.CanWrite)
             {
                 property.SetValue(target, value);
                 return true;
             }
 
-            System.Reflection.FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public);
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public);
             if (field != null)
             {
                 field.SetValue(target, value);
