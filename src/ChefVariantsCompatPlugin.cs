@@ -96,7 +96,7 @@ namespace ChefVariantsCompat
 
         private static Type FindType(string fullName)
         {
-            // Returns the first loaded assembly that defines the name; null when none does,
+            // Returns the type from the first loaded assembly that defines the name; null when none does,
             // including when Survariants has not loaded yet.
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
